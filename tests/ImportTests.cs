@@ -188,6 +188,20 @@ namespace Tests
 			}
 		}
 
+		[Fact]
+		public void GetLengteRekeningnr_WithoutParameters_Uses6()
+		{
+			using (var cn = NewAccessDatabase("zonderparameters"))
+			{
+				Execute(cn, "DELETE FROM ParametersBoekhouding");
+				var builder = new ImportBuilder("zonderparameters", Load(Stamgegevens));
+				builder.GetLengteRekeningnr();
+				builder.BuildRekeningen();
+
+				Assert.Equal("700000", Rows(cn, "SELECT Rekeningnr FROM Rekeningen")[0]);
+			}
+		}
+
 		private static void BuildAll(string dossier)
 		{
 			var builder = new ImportBuilder(dossier, Load(Stamgegevens + Facturen));
