@@ -4,7 +4,6 @@
 // goes to PostgreSQL (Npgsql) with the Provider pair left out.
 using System;
 using System.Collections.Generic;
-using System.Data;
 using System.Data.Common;
 using System.Globalization;
 using System.Linq;
@@ -178,7 +177,7 @@ namespace ADODB
 					reader.GetValues(row);
 					for (var i = 0; i < row.Length; i++)
 					{
-						if (row[i] is long || row[i] is short) row[i] = Convert.ToInt32(row[i]);
+						if (row[i] is long) row[i] = Convert.ToInt32(row[i]);
 					}
 					Rows.Add(row);
 				}
