@@ -27,10 +27,15 @@ namespace Tests
 		static ImportTests()
 		{
 			// Before anything touches Valsavan_eSettings, whose static constructor reads these once.
+			WriteSettings("0", ConnectionSQL);
+		}
+
+		private static void WriteSettings(string sql, string connectionSQL)
+		{
 			var key = Registry.CurrentUser.CreateSubKey(@"Software\VB and VBA Program Settings\Valsavan-e\Database");
-			key.SetValue("SQL", "0");
+			key.SetValue("SQL", sql);
 			key.SetValue("Path", DatabasePath);
-			key.SetValue("ConnectionSQL", ConnectionSQL);
+			if (connectionSQL == null) key.DeleteValue("ConnectionSQL"); else key.SetValue("ConnectionSQL", connectionSQL);
 			key.Close();
 		}
 
@@ -62,6 +67,9 @@ namespace Tests
   <VerkoopFactuur><Nummer>F3</Nummer><DagboekCode>VD</DagboekCode><Datum>2026-08-03T00:00:00</Datum><VervalDag>2026-09-03T00:00:00</VervalDag>
     <Bedrag>60</Bedrag><Document>Creditnota</Document><KlantRef nummer='2' /><Details>
     <Detail><RekeningRef nummer='7000' /><BTW voet='21' code='21' /><Totaal>60</Totaal></Detail></Details></VerkoopFactuur>
+  <VerkoopFactuur><Nummer>F4</Nummer><DagboekCode>VD</DagboekCode><Datum>2026-08-03T00:00:00</Datum><VervalDag>2026-09-03T00:00:00</VervalDag>
+    <Bedrag>70</Bedrag><Document>Factuur</Document><KlantRef nummer='2' /><Details>
+    <Detail><RekeningRef nummer='7000' /><Totaal>60</Totaal></Detail><Detail><RekeningRef nummer='9999' /><Totaal>10</Totaal></Detail></Details></VerkoopFactuur>
 </VerkoopFacturen>";
 
 		private static Root Load(string xml)
@@ -143,6 +151,20 @@ namespace Tests
 			Assert.Equal(DatabasePath, Valsavan_eSettings.DatabasePath);
 			Assert.Equal(ConnectionSQL, Valsavan_eSettings.ConnectionStringSQL);
 			Assert.Equal("Host=/var/run/postgresql;Database=valsavane_test;", Valsavan_eSettings.ConnectionStringSQLNoProvider);
+
+			// SQL on without ConnectionSQL: SQL goes off and the path read stays.
+			WriteSettings("1", null);
+			try
+			{
+				typeof(Valsavan_eSettings).TypeInitializer.Invoke(null, null);
+				Assert.False(Valsavan_eSettings.SQL);
+				Assert.Equal(DatabasePath, Valsavan_eSettings.DatabasePath);
+			}
+			finally
+			{
+				WriteSettings("0", ConnectionSQL);
+				typeof(Valsavan_eSettings).TypeInitializer.Invoke(null, null);
+			}
 		}
 
 		[Fact]
@@ -214,7 +236,7 @@ namespace Tests
 
 		private static void AssertFacturen(DbConnection cn)
 		{
-			// F2's customer is unknown: skipped, while F1 and F3 are committed.
+			// F2's customer and a line of F4's account are unknown: both skipped, while F1 and F3 are committed.
 			Assert.Equal(new[] { "F1|02/01/2026 00:00:00|1|Factuur|1", "F3|08/01/2026 00:00:00|2|Creditnota|2" },
 				Rows(cn, "SELECT Factuurnr, AangiftePeriode, Refnr, Soort, DocumentTypesID FROM VerkoopboekMaster INNER JOIN Klanten ON VerkoopboekMaster.KlantenID = Klanten.KlantenID ORDER BY Factuurnr"));
 			// The 21% rate in force on the date (row 4 before July 2026, row 5 after), the zero rate by its code.

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using ADODB;
 using Valsavan_eConfiguration;
@@ -105,6 +106,7 @@ namespace SyvaRel
 					// The configured account number length, used to pad or cut numbers for
 					// accounts and for invoice lines.
 					mintLengteRekeningnr = (Int32)rs.Fields["LengteRekeningnr"].Value;
+					CloseConnection();
 				}
 			}
 			catch (Exception ex1)
@@ -689,6 +691,14 @@ namespace SyvaRel
 				}
 				rs.Fields["MuntenID"].Value = muntenID;
 
+				// A line on an unknown account skips the whole invoice, so no invoice is saved
+				// without all of its lines.
+				if (item.Details.Any(detail => GetRekeningenID(detail.RekeningRef.nummer) == null))
+				{
+					LogValsavan_e.Instance.Write("AppendVerkoopFactuur", "Rekeningnummer niet gevonden");
+					return;
+				}
+
 				rs.Update();
 				// The master's identity is read back after Update because every detail row needs
 				// it as its foreign key. Details are therefore written only after the master is
@@ -984,12 +994,13 @@ namespace SyvaRel
 				{
 					var rs = new Recordset();
 
-					// Parsed with the current culture, for example "21" becomes 21.
-					var btwvoetWaarde = Decimal.Parse(btwVoet);
+					// Parsed and written into the SQL with a '.' as decimal point, as XML writes
+					// numbers, whatever the current culture; for example "21" becomes 21.
+					var btwvoetWaarde = Decimal.Parse(btwVoet, CultureInfo.InvariantCulture);
 					var sqlString = "SELECT BTWvoetenPerCode_VerkoopID, BTWvoeten.BTWvoet, BTWcodes_Verkoop.BTWcode, Geldigheidsdatum " +
 									"FROM ((BTWvoetenPerCode_Verkoop INNER JOIN BTWvoeten ON BTWvoetenPerCode_Verkoop.BTWvoetenID = BTWvoeten.BTWvoetenID) INNER JOIN " +
 									"BTWcodes_Verkoop ON BTWvoetenPerCode_Verkoop.BTWcodes_VerkoopID = BTWcodes_Verkoop.BTWcodes_VerkoopID) " +
-									"WHERE BTWvoet=" + btwvoetWaarde;
+									"WHERE BTWvoet=" + btwvoetWaarde.ToString(CultureInfo.InvariantCulture);
 					// Only a zero rate is narrowed by code, because several exempt codes share
 					// rate 0. For any other rate the code is ignored and the rate alone picks the
 					// row.

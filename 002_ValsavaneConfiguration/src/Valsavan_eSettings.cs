@@ -48,7 +48,7 @@ namespace Valsavan_eConfiguration
 
             d = AppDomain.CurrentDomain.BaseDirectory;
 
-            RegistryKey myKey = Registry.CurrentUser.OpenSubKey(@"Software\VB and VBA Program Settings\Valsavan-e\Database");
+            using RegistryKey myKey = Registry.CurrentUser.OpenSubKey(@"Software\VB and VBA Program Settings\Valsavan-e\Database");
             string sqlstring = myKey.GetValue("SQL").ToString();
             // Any SQL value other than "0" turns SQL on.
             SQL = true;
@@ -65,9 +65,10 @@ namespace Valsavan_eConfiguration
          catch (Exception ex)
          {
             Console.WriteLine(ex.Message);
-            // A missing key or value sets only this default folder; SQL stays false and both
-            // connection strings stay null.
-            DatabasePath = "C:\\Valsavan-e";
+            // A missing key or value turns SQL off and, unless a path was read, sets this default
+            // folder; both connection strings stay null.
+            SQL = false;
+            DatabasePath = DatabasePath ?? "C:\\Valsavan-e";
          }
       }
 
