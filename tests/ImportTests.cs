@@ -236,7 +236,7 @@ namespace Tests
 
 		private static void AssertFacturen(DbConnection cn)
 		{
-			// F2's customer and a line of F4's account are unknown: both skipped, while F1 and F3 are committed.
+			// F2's customer and the account of one of F4's lines are unknown: both skipped, while F1 and F3 are committed.
 			Assert.Equal(new[] { "F1|02/01/2026 00:00:00|1|Factuur|1", "F3|08/01/2026 00:00:00|2|Creditnota|2" },
 				Rows(cn, "SELECT Factuurnr, AangiftePeriode, Refnr, Soort, DocumentTypesID FROM VerkoopboekMaster INNER JOIN Klanten ON VerkoopboekMaster.KlantenID = Klanten.KlantenID ORDER BY Factuurnr"));
 			// The 21% rate in force on the date (row 4 before July 2026, row 5 after), the zero rate by its code.
