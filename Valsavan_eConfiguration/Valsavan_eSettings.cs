@@ -44,9 +44,7 @@ namespace Valsavan_eConfiguration
          try
          {
             string dbpath;
-            string d = "";
-
-            d = AppDomain.CurrentDomain.BaseDirectory;
+            string d = AppDomain.CurrentDomain.BaseDirectory;
 
             using RegistryKey myKey = Registry.CurrentUser.OpenSubKey(@"Software\VB and VBA Program Settings\Valsavan-e\Database");
             string sqlstring = myKey.GetValue("SQL").ToString();
@@ -56,7 +54,7 @@ namespace Valsavan_eConfiguration
 
             dbpath = myKey.GetValue("Path").ToString();
             // If Path is empty, the application base directory is kept as the database folder.
-            if (dbpath != "") d = dbpath.Replace(@"\", @"\");
+            if (dbpath != "") d = dbpath;
             DatabasePath = d;
 
             ConnectionStringSQL = GetFullConnectionString(myKey.GetValue("ConnectionSQL").ToString());
