@@ -901,7 +901,7 @@ namespace SyvaRel
 				}
 				if (btwvoetenperCodeID != null)
 				{
-					rs.Fields["BTWvoetenPerCode_VerkoopID"].Value = (Int32)btwvoetenperCodeID;
+					rs.Fields["BTWvoetenPerCode_VerkoopID"].Value = btwvoetenperCodeID;
 				}
 
 				rs.Fields["Bedrag"].Value = detail.Totaal;
@@ -1013,10 +1013,10 @@ namespace SyvaRel
 					rs.Open(sqlString, Cn, CursorTypeEnum.adOpenKeyset, LockTypeEnum.adLockOptimistic, -1);
 					if (!rs.EOF)
 					{
-						var btwvoetenperCodecodeID = (Int32)rs.Fields["BTWvoetenPerCode_VerkoopID"].Value;
+						var btwvoetenperCodeID = (Int32)rs.Fields["BTWvoetenPerCode_VerkoopID"].Value;
 						rs.Close();
 						rs = null;
-						return btwvoetenperCodecodeID;
+						return btwvoetenperCodeID;
 					}
 					LogValsavan_e.Instance.Write("GetBTWvoetenPerCode_VerkoopID", "BTW-code niet gevonden: " + btwCode);
 					rs.Close();
