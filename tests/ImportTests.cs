@@ -15,7 +15,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// Each import through ImportBuilder, and the settings, on a new database made from db/ and example/reference.sql.
+	/// The settings, and each import through ImportBuilder on a new database made from db/ and example/reference.sql.
 	/// One class, so the tests run one after another: the SQL test switches Valsavan_eSettings.SQL.
 	/// </summary>
 	public class ImportTests
